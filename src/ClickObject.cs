@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class ClickObject : MonoBehaviour
+{
+    public string planetName;
+
+    private void OnMouseDown()
+    {
+        if (Singletons.tut.TutorialBoxOpen())
+        {
+            return;
+        }
+        Singletons.space.SelectPlanet(planetName);
+    }
+}
