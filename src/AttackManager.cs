@@ -170,7 +170,7 @@ public class AttackManager : MonoBehaviour
         }
         typeLost.sprite = randomItem.itemSprite;
 
-        int levelsLost = System.Math.Min(Mathf.FloorToInt(realLoss / randomItem.actualCost), levelMargin);
+        int levelsLost = System.Math.Max(0, System.Math.Min(Mathf.FloorToInt(realLoss / randomItem.actualCost), levelMargin));
         levelsLost = System.Math.Min(levelsLost, Singletons.pl.data.planets[0].itemLevels[randomItem.itemID]);
         if (levelsLost == 0)
         {

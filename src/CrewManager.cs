@@ -114,7 +114,7 @@ public class CrewManager : MonoBehaviour
         if ((Singletons.pl.data.CP.crewLevels[toUpgrade.crewID] + 1) % 5 == 0)
         {
             int payout = Mathf.FloorToInt(Singletons.pl.data.CP.crewLevels[toUpgrade.crewID]/10)+1;
-            Singletons.pl.data.hearts += payout;
+            Singletons.pl.data.hearts -= payout;
         }
         Singletons.pl.data.CP.crewLevels[toUpgrade.crewID]++;
         Singletons.top.UpdateDisplay();

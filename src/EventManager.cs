@@ -100,14 +100,13 @@ public class EventManager : MonoBehaviour
 
     void CalculateIdleMoney(int timeAway)
     {
-        // Item updates stay off while the popup is open; ClaimReward turns them back on after 3 s.
-        Singletons.im.updateItems = false;
-
         saveTimeAway = timeAway;
         var awayMoney = GetAwayMoney(timeAway);
 
         if (awayMoney > 0)
         {
+            // Item updates stay off while the popup is open; ClaimReward turns them back on after 3 s.
+            Singletons.im.updateItems = false;
             if (totalMultiplier == 0)
                 awayMoneyText.text = Singletons.pl.GetCurrencyIcon() + Utility.FormatNumber(awayMoney) + "\n<size=44>Bonus: (x1)";
             else

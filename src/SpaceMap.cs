@@ -26,7 +26,7 @@ public class SpaceMap : MonoBehaviour {
 	}
 
 	public void CloseMap(){
-		
+		Singletons.bn.ToggleSpace();
 	}
 
 	public void SelectPlanet(string which){
