@@ -13,6 +13,7 @@ namespace UnityEngine
 	{
 		public string name;
 
+		/// <summary>Destroys at once, where Unity waits for the end of the frame.</summary>
 		public static void Destroy(Object obj) { DestroyImmediate(obj); }
 
 		/// <summary>Only game objects are destroyed by the scripts; the children go with them.</summary>
