@@ -21,6 +21,7 @@ public class DataManager : MonoBehaviour
 	{
         var data = Singletons.pl.data;
         data.PersistAllDictionaries();
+        PlayerPrefs.SetInt("premium", data.premium);
 
         try {
             var formatter = new BinaryFormatter();

@@ -62,9 +62,17 @@ public class Jobs : SceneTest
 		Assert.Equal(mission, Data.availableMissions[2].attackValueHigh);
 		Assert.False(Shown("tutorialBoxes[0]"));
 
-		PlayerPrefs.SetInt("premium", 500);
+		Data.premium = 90;
+		Background(true);
 		Start();
-		Assert.Equal(500, Data.premium);
+		Assert.Equal(90, Data.premium);
+
+		Data.premium = 120;
+		Background(true);
+		File.WriteAllText(Path.Combine(folder, "savegame.bin"), "damaged");
+		Start();
+		Assert.Equal(100, Data.CP.cash);
+		Assert.Equal(120, Data.premium);
 	}
 
 	[Fact]
