@@ -115,7 +115,7 @@ public class AttackManager : MonoBehaviour
     {
         int remainingSec = Mathf.RoundToInt((Singletons.pl.data.attackTimeStamp - System.DateTime.Now.Ticks) / 1000 / 10000);
         missionTime.text = Utility.FormatSeconds(remainingSec, false);
-        if (remainingSec <= 0)
+        if (Singletons.pl.data.attackTimeStamp <= System.DateTime.Now.Ticks)
         {
             Refresh();
         }
@@ -151,7 +151,7 @@ public class AttackManager : MonoBehaviour
         {
             if (child.parentID == randomItem.itemID)
             {
-                levelMargin = Singletons.pl.data.planets[0].itemLevels[randomItem.itemID] - child.levelReq;
+                levelMargin = System.Math.Min(levelMargin, Singletons.pl.data.planets[0].itemLevels[randomItem.itemID] - child.levelReq);
             }
         }
         while (randomItem.actualCost > realLoss)
@@ -163,7 +163,7 @@ public class AttackManager : MonoBehaviour
             {
                 if (child.parentID == randomItem.itemID)
                 {
-                    levelMargin = Singletons.pl.data.planets[0].itemLevels[randomItem.itemID] - child.levelReq;
+                    levelMargin = System.Math.Min(levelMargin, Singletons.pl.data.planets[0].itemLevels[randomItem.itemID] - child.levelReq);
                 }
             }
             

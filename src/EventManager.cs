@@ -62,8 +62,8 @@ public class EventManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Each call also lowers every item's cooldown by timeAway and rerolls expired ones, so it is
-    /// not a pure query.
+    /// Unless adWatched, each call also lowers every item's cooldown by timeAway and rerolls expired
+    /// ones, so it is not a pure query.
     /// </summary>
     public long GetAwayMoney(int timeAway, bool adWatched = false)
     {
@@ -80,6 +80,7 @@ public class EventManager : MonoBehaviour
                 awayMoney += (long)Math.Round((float)(raid * item.actualIncome * .1f));
             }
 
+            if (adWatched) continue;
             Singletons.pl.data.CP.itemCooldowns[item.itemID] -= timeAway;
             if (Singletons.pl.data.CP.itemCooldowns[item.itemID] <= 0 && item.itemID != 0)
                 Singletons.pl.data.CP.itemCooldowns[item.itemID] = UnityEngine.Random.Range(2, 15);

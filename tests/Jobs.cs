@@ -323,6 +323,9 @@ public class Jobs : SceneTest
 		Data.attackTimeStamp = DateTime.Now.AddSeconds(90.5).Ticks;
 		Frames(21);
 		Assert.Equal("1m 30s", Text("missionTime"));
+		Data.attackTimeStamp = DateTime.Now.AddSeconds(0.9).Ticks;
+		Frames(21);
+		Assert.True(Shown("onGoinMission"));
 
 		mission.attackValueLow = 0;
 		mission.attackValueHigh = 1;
