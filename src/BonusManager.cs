@@ -56,8 +56,8 @@ public class BonusManager : MonoBehaviour
             }
             else
             {
-                int remainingMin = (int)((Singletons.pl.data.bonusTimes[item.bonusID] - System.DateTime.Now.Ticks) / 1000 / 10000);
-                createdTime.GetComponentInChildren<TextMeshProUGUI>().text = Utility.FormatSeconds(remainingMin, false);
+                int remainingSec = (int)((Singletons.pl.data.bonusTimes[item.bonusID] - System.DateTime.Now.Ticks) / 1000 / 10000);
+                createdTime.GetComponentInChildren<TextMeshProUGUI>().text = Utility.FormatSeconds(remainingSec, false);
             }
         }
     }
@@ -77,8 +77,8 @@ public class BonusManager : MonoBehaviour
                 else
                 {
                     createdTimers[i].SetActive(true);
-                    int remainingMin = (int)((Singletons.pl.data.bonusTimes[item.bonusID] - System.DateTime.Now.Ticks) / 1000 / 10000);
-                    createdTimers[i].GetComponentInChildren<TextMeshProUGUI>().text = Utility.FormatSeconds(remainingMin, false);
+                    int remainingSec = (int)((Singletons.pl.data.bonusTimes[item.bonusID] - System.DateTime.Now.Ticks) / 1000 / 10000);
+                    createdTimers[i].GetComponentInChildren<TextMeshProUGUI>().text = Utility.FormatSeconds(remainingSec, false);
                 }
                 i++;
             }

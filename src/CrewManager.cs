@@ -113,8 +113,8 @@ public class CrewManager : MonoBehaviour
         Singletons.pl.data.CP.cash -= toUpgrade.actualCost;
         if ((Singletons.pl.data.CP.crewLevels[toUpgrade.crewID] + 1) % 5 == 0)
         {
-            int payout = Mathf.FloorToInt(Singletons.pl.data.CP.crewLevels[toUpgrade.crewID]/10)+1;
-            Singletons.pl.data.hearts -= payout;
+            int neededHearts = Mathf.FloorToInt(Singletons.pl.data.CP.crewLevels[toUpgrade.crewID]/10)+1;
+            Singletons.pl.data.hearts -= neededHearts;
         }
         Singletons.pl.data.CP.crewLevels[toUpgrade.crewID]++;
         Singletons.top.UpdateDisplay();

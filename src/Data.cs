@@ -312,7 +312,7 @@ public class PlayerData
     /// </summary>
     public long GetIncome(bool withCrew = false)
     {
-        long i = 0;
+        long income = 0;
         foreach (var item in Singletons.im.allItems)
         {
             if (!withCrew || Singletons.pl.data.CP.crewLevels[item.crewID] > 0)
@@ -320,12 +320,12 @@ public class PlayerData
                 if (item.baseCooldown != 0)
                 {
                     var timeRatio = 3600f / item.baseCooldown;
-                    i += (long)Math.Round((double)(timeRatio * item.actualIncome * .1f));
+                    income += (long)Math.Round((double)(timeRatio * item.actualIncome * .1f));
                 }
             }
         }
 
-        return (long)i;
+        return (long)income;
     }
 
     /// <summary>
@@ -333,8 +333,8 @@ public class PlayerData
     /// </summary>
     public long GetFleetStrength()
     {
-        var i = GetIncome();
-        return (long)Math.Pow(i, 0.8f);
+        var income = GetIncome();
+        return (long)Math.Pow(income, 0.8f);
     }
 
     /// <summary>

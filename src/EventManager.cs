@@ -193,12 +193,12 @@ public class EventManager : MonoBehaviour
     /// </summary>
     public void SkipTime(string hoursAndPrice)
     {
-        var timeSkip = int.Parse(hoursAndPrice.Substring(1, hoursAndPrice.Length - 1));
+        var price = int.Parse(hoursAndPrice.Substring(1, hoursAndPrice.Length - 1));
         var hours = int.Parse(hoursAndPrice[0].ToString());
 
-        if (Singletons.pl.data.premium >= timeSkip)
+        if (Singletons.pl.data.premium >= price)
         {
-            Singletons.pl.data.premium -= timeSkip;
+            Singletons.pl.data.premium -= price;
             Singletons.pl.data.CP.lastIdleMoney = DateTime.Now.Ticks - hours * 3600L * 1000L * 10000L;
             CheckEvents();
 

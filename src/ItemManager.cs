@@ -78,8 +78,8 @@ public class ItemManager : MonoBehaviour {
 
 			createdItems[itemIndex].GetComponent<FillItem>().Fill(ic);
 
-			ItemConfig container = GetConfigByID(ic.parentID);
-			if(Singletons.pl.data.CP.itemLevels[container.parentID] < container.levelReq)
+			ItemConfig parent = GetConfigByID(ic.parentID);
+			if(Singletons.pl.data.CP.itemLevels[parent.parentID] < parent.levelReq)
 				createdItems[itemIndex].SetActive(false);
 			else {
 				createdItems[itemIndex].SetActive(true);
