@@ -375,7 +375,7 @@ public class AttackManager : MonoBehaviour
 
     private void Update()
     {
-        if ((updateMissionTimer!=-1f))
+        if (updateMissionTimer!=-1f)
         {
             updateMissionTimer -= Time.deltaTime;
         }        

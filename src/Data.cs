@@ -89,7 +89,7 @@ public class ItemConfig
 					actual += (long)Math.Round (baseCost * Math.Pow (i + 1, 1.6f));
 			}
 		}
-		actualCost = (long)actual;
+		actualCost = actual;
 	}
 }
 
@@ -320,12 +320,12 @@ public class PlayerData
                 if (item.baseCooldown != 0)
                 {
                     var timeRatio = 3600f / item.baseCooldown;
-                    income += (long)Math.Round((double)(timeRatio * item.actualIncome * .1f));
+                    income += (long)Math.Round(timeRatio * item.actualIncome * .1f);
                 }
             }
         }
 
-        return (long)income;
+        return income;
     }
 
     /// <summary>

@@ -76,8 +76,8 @@ public class EventManager : MonoBehaviour
             {
                 // Only completed runs count. 3600 s away with cooldown 600 gives 6 runs, and with
                 // income 500 that is 6 × 500 × 0.1 = 300.
-                var raid = Mathf.FloorToInt((float)timeAway / (float)item.baseCooldown);
-                awayMoney += (long)Math.Round((float)(raid * item.actualIncome * .1f));
+                var raid = Mathf.FloorToInt((float)timeAway / item.baseCooldown);
+                awayMoney += (long)Math.Round(raid * item.actualIncome * .1f);
             }
 
             if (adWatched) continue;

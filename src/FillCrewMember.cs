@@ -42,7 +42,7 @@ public class FillCrewMember : MonoBehaviour {
 			portraitImg.color = Color.white;
 			upgradeBtn.gameObject.SetActive(true);
 
-			int neededHearts = Mathf.FloorToInt((float)(Singletons.pl.data.CP.crewLevels[toFill.crewID]/10)) + 1;
+			int neededHearts = Mathf.FloorToInt(Singletons.pl.data.CP.crewLevels[toFill.crewID]/10) + 1;
 			if((Singletons.pl.data.CP.crewLevels[toFill.crewID]+1)%5==0){
 
 				upgradeText.text = "<sprite name=\"icons_3\">" + Singletons.pl.data.hearts+"/"+neededHearts;

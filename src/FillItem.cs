@@ -64,7 +64,7 @@ public class FillItem : MonoBehaviour {
 				upgradeText.color = Singletons.pl.GetCurrencyColor();
 			}
 
-			float perc = toFill.baseCooldown > 0 ? (float)Singletons.pl.data.CP.itemCooldowns[toFill.itemID] / (float)toFill.baseCooldown : 0f;
+			float perc = toFill.baseCooldown > 0 ? (float)Singletons.pl.data.CP.itemCooldowns[toFill.itemID] / toFill.baseCooldown : 0f;
 			perc = 1f-perc;
 			perc *= 0.8f;
 

@@ -74,7 +74,7 @@ public class ItemManager : MonoBehaviour {
 			if(multiplier < 1)
 				multiplier = 1;
 
-			ic.actualIncome = (long)System.Math.Ceiling((long)ic.itemIncome*(long)Singletons.pl.data.CP.itemLevels[ic.itemID]*multiplier);
+			ic.actualIncome = (long)System.Math.Ceiling((long)ic.itemIncome*Singletons.pl.data.CP.itemLevels[ic.itemID]*multiplier);
 
 			createdItems[itemIndex].GetComponent<FillItem>().Fill(ic);
 
