@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
-/// <summary>One test a job (J1–J14), played through the scene's presses as the example plays it.</summary>
+/// <summary>One test a job, played through the scene's presses as the example plays it.</summary>
 public class Jobs : SceneTest
 {
 	const string Cash = "<sprite name=\"icons_0\">";
@@ -20,7 +20,7 @@ public class Jobs : SceneTest
 	}
 
 	[Fact]
-	public void J1_NewGameStartsWithFreshDataAndTheTutorial()
+	public void NewGameStartsWithFreshDataAndTheTutorial()
 	{
 		Start();
 		Assert.Equal(100, Data.CP.cash);
@@ -35,7 +35,7 @@ public class Jobs : SceneTest
 	}
 
 	[Fact]
-	public void J2_TheBackgroundSavesAndTheNextStartRestores()
+	public void TheBackgroundSavesAndTheNextStartRestores()
 	{
 		Start();
 		Levels(new[] { 12, 3 }, new[] { 2 }, 5000);
@@ -76,7 +76,7 @@ public class Jobs : SceneTest
 	}
 
 	[Fact]
-	public void J3_BuyingTakesThePriceAndRaisesTheLevel()
+	public void BuyingTakesThePriceAndRaisesTheLevel()
 	{
 		Start();
 		Press("upgradeBtn");
@@ -97,7 +97,7 @@ public class Jobs : SceneTest
 	}
 
 	[Fact]
-	public void J4_CollectingPaysTheIncomeAndShowsAFloatingText()
+	public void CollectingPaysTheIncomeAndShowsAFloatingText()
 	{
 		Start();
 		Assert.NotNull(Scene.Press("clickButton"));
@@ -115,7 +115,7 @@ public class Jobs : SceneTest
 	}
 
 	[Fact]
-	public void J5_EverySecondCooldownsRunAndCrewCollects()
+	public void EverySecondCooldownsRunAndCrewCollects()
 	{
 		Start();
 		Levels(new[] { 10, 9 }, new[] { 6 });
@@ -131,7 +131,7 @@ public class Jobs : SceneTest
 	}
 
 	[Fact]
-	public void J6_CrewListsMembersAndUpgradesTakeThePrice()
+	public void CrewListsMembersAndUpgradesTakeThePrice()
 	{
 		Start();
 		Levels(new[] { 10 }, null, 1000);
@@ -155,7 +155,7 @@ public class Jobs : SceneTest
 	}
 
 	[Fact]
-	public void J7_CrewDetailOpensAtTheNewestUnlockedPage()
+	public void CrewDetailOpensAtTheNewestUnlockedPage()
 	{
 		Start();
 		Levels(new[] { 10 }, new[] { 12 });
@@ -173,7 +173,7 @@ public class Jobs : SceneTest
 	}
 
 	[Fact]
-	public void J8_BonusesCostPremiumAndRaiseTheMultiplier()
+	public void BonusesCostPremiumAndRaiseTheMultiplier()
 	{
 		Start();
 		Press("menuBtnImages[1]");
@@ -196,7 +196,7 @@ public class Jobs : SceneTest
 	}
 
 	[Fact]
-	public void J9_TimeSkipPaysIdleMoneyForPremium()
+	public void TimeSkipPaysIdleMoneyForPremium()
 	{
 		Start();
 		Levels(new[] { 10, 10 });
@@ -222,7 +222,7 @@ public class Jobs : SceneTest
 	}
 
 	[Fact]
-	public void J10_AwayIncomeIsPaidThroughThePopup()
+	public void AwayIncomeIsPaidThroughThePopup()
 	{
 		Start();
 		Levels(new[] { 10, 10 }, new[] { 1 });
@@ -245,7 +245,7 @@ public class Jobs : SceneTest
 	}
 
 	[Fact]
-	public void J11_ShopPacksGoToTheStoreAndOnlyAValidPurchaseCredits()
+	public void ShopPacksGoToTheStoreAndOnlyAValidPurchaseCredits()
 	{
 		Start();
 		Press("menuBtnImages[3]");
@@ -268,7 +268,7 @@ public class Jobs : SceneTest
 	}
 
 	[Fact]
-	public void J12_SpaceMapMovesToAPlanetAndBack()
+	public void SpaceMapMovesToAPlanetAndBack()
 	{
 		Start();
 		Press("menuBtnImages[2]");
@@ -301,7 +301,7 @@ public class Jobs : SceneTest
 	}
 
 	[Fact]
-	public void J13_MissionsRunOnErachunAndEndWithAResult()
+	public void MissionsRunOnErachunAndEndWithAResult()
 	{
 		Start();
 		Levels(new[] { 10, 9 });
@@ -349,7 +349,7 @@ public class Jobs : SceneTest
 	}
 
 	[Fact]
-	public void J14_TutorialBoxesOpenAtTheirSteps()
+	public void TutorialBoxesOpenAtTheirSteps()
 	{
 		Start();
 		Assert.Equal("tutorialBoxes[0] 0 is disabled", Scene.Press("tutorialBoxes[0]"));
